@@ -6,6 +6,8 @@ using Il2CppInterop.Runtime;
 using System.Collections.Generic;
 using AutoDoorOpener;
 
+[assembly: MelonInfo(typeof(AutoDoorMod), "AutoDoorOpener", "1.0.6", null, "https://mods.example/autodoor")]
+
 public class AutoDoorMod : MelonMod
 {
     private readonly float checkInterval = 0.2f;

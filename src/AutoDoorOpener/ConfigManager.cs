@@ -38,7 +38,7 @@ namespace AutoDoorOpener
 
                 // Keys missing from the JSON keep ModConfig's field initialisers, so the checks
                 // below only catch values that are zero or negative, or fields that are absent.
-                Config = JsonConvert.DeserializeObject<ModConfig>(json);
+                Config = JsonConvert.DeserializeObject<ModConfig>(json, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
 
                 if (Config == null)
                 {
