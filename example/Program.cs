@@ -27,8 +27,8 @@ DoorController AddDoor(string name, float x, Transform parent = null)
     return door;
 }
 
-var interactable = AddDoor("Shop Door", 0).gameObject.AddComponent<InteractableObject>();
-var shopDoor = doors[0];
+var shopDoor = AddDoor("Shop Door", 0);
+var interactable = shopDoor.gameObject.AddComponent<InteractableObject>();
 interactable.onInteractStart += () => shopDoor.SetIsOpen(true, EDoorSide.Exterior);
 interactable.onInteractEnd += () => shopDoor.SetIsOpen(false, EDoorSide.Exterior);
 AddDoor("Industrial Metal Door", 20);
