@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
 
@@ -31,6 +31,9 @@ namespace UnityEngine.Networking
                 url = new Uri(new Uri(baseUrl), new Uri(url).PathAndQuery).ToString();
             return new UnityWebRequest { url = url };
         }
+
+        // Nothing native is held here: Send releases the response itself.
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { Task = Send() };
 

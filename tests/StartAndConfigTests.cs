@@ -20,7 +20,7 @@ public class StartAndConfigTests : ModFixture
     }
 
     [Fact]
-    public void Config_AbsentOrWithoutVersion_IsWrittenWithDefaults()
+    public void Config_AbsentMalformedOrWithoutVersion_IsWrittenWithDefaults()
     {
         StartMod();
         Assert.Equal(Defaults, File.ReadAllText(ConfigPath));
@@ -28,6 +28,10 @@ public class StartAndConfigTests : ModFixture
         StartMod("{ \"OpenAllDoors\": true, \"OpenDistance\": 3 }");
         Assert.Equal(Defaults, File.ReadAllText(ConfigPath));
         Assert.False(ConfigManager.Config.OpenAllDoors);
+
+        StartMod("{ \"ConfigVersion\": 1, \"OpenAllDoors\": true \"OpenDistance\": 3 }");
+        Assert.Equal(Defaults, File.ReadAllText(ConfigPath));
+        Assert.Equal(5f, ConfigManager.Config.OpenDistance);
     }
 
     [Fact]

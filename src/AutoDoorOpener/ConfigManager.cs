@@ -28,17 +28,26 @@ namespace AutoDoorOpener
             {
                 string json = File.ReadAllText(ConfigPath);
 
-                var jObject = JObject.Parse(json);
+                // A file that is not valid JSON, or holds a value of the wrong type, is reset to
+                // defaults like a file with no ConfigVersion key.
+                try
+                {
+                    var jObject = JObject.Parse(json);
 
 
-                // A file with no ConfigVersion key is discarded entirely and rewritten with
-                // defaults. User values are not migrated.
-                if (!jObject.ContainsKey("ConfigVersion"))
+                    // A file with no ConfigVersion key is discarded entirely and rewritten with
+                    // defaults. User values are not migrated.
+                    if (!jObject.ContainsKey("ConfigVersion"))
+                        needsFullReset = true;
+
+                    // Keys missing from the JSON keep ModConfig's field initialisers, so the checks
+                    // below only catch values that are zero or negative, or fields that are absent.
+                    Config = JsonConvert.DeserializeObject<ModConfig>(json, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+                }
+                catch (JsonException)
+                {
                     needsFullReset = true;
-
-                // Keys missing from the JSON keep ModConfig's field initialisers, so the checks
-                // below only catch values that are zero or negative, or fields that are absent.
-                Config = JsonConvert.DeserializeObject<ModConfig>(json, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+                }
 
                 if (Config == null)
                 {

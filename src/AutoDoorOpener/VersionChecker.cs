@@ -42,7 +42,7 @@ namespace AutoDoorOpener
 
 
 
-            var req = UnityWebRequest.Get(VERSION_URL);
+            using var req = UnityWebRequest.Get(VERSION_URL);
 
 
             yield return req.SendWebRequest();
