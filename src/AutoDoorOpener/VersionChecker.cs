@@ -74,7 +74,7 @@ namespace AutoDoorOpener
                 // colour for later log output.
                 MelonLogger.Msg("\u001b[38;5;196m" + new string('═', 60));
                 MelonLogger.Msg("\u001b[38;5;196m║ \u001b[38;5;15m[AutoDoorOpener] \u001b[38;5;208m🚨 New version available: \u001b[38;5;15m" + onlineVersion + " \u001b[38;5;208m(you have " + CURRENT_VERSION + ")");
-                MelonLogger.Msg("\u001b[38;5;196m║ \u001b[38;5;207m🔗 Download here: \u001b[38;5;81mhttps://mods.example/autodoor");
+                MelonLogger.Msg("\u001b[38;5;196m║ \u001b[38;5;207m🔗 Download here: \u001b[38;5;81m" + DOWNLOAD_URL);
                 MelonLogger.Msg("\u001b[38;5;196m" + new string('═', 60));
                 MelonLogger.Msg("\u001b[0m");
             }
