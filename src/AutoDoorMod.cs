@@ -23,10 +23,10 @@ public class AutoDoorMod : MelonMod
     public override void OnInitializeMelon()
     {
         VersionChecker.Init();
-        AutoDoorOpener.ConfigManager.Load();
-        openDistance = AutoDoorOpener.ConfigManager.Config.OpenDistance;
-        closeDistance = AutoDoorOpener.ConfigManager.Config.CloseDistance;
-        enableDebugLogs = AutoDoorOpener.ConfigManager.Config.DebugLogs;
+        ConfigManager.Load();
+        openDistance = ConfigManager.Config.OpenDistance;
+        closeDistance = ConfigManager.Config.CloseDistance;
+        enableDebugLogs = ConfigManager.Config.DebugLogs;
 
         if (enableDebugLogs)
             MelonLogger.Msg("Module initialized.");
@@ -113,7 +113,7 @@ public class AutoDoorMod : MelonMod
                 MelonLogger.Msg($"[Debug] Distance: {dist:F1}, OpenDist: {openDistance}, CloseDist: {closeDistance}");
 
 
-            if (AutoDoorOpener.ConfigManager.Config.EnableAutoOpen && dist <= openDistance && !openedDoors.Contains(door))
+            if (ConfigManager.Config.EnableAutoOpen && dist <= openDistance && !openedDoors.Contains(door))
             {
                 // A refused door stays untracked and is checked again on every scan while the
                 // player is in range.
@@ -150,7 +150,7 @@ public class AutoDoorMod : MelonMod
             // Closing needs the door to be tracked, so doors never opened or adopted here are left
             // alone. With the defaults (open 5, close 10) a door opened at 5 m stays open until
             // the player is 10 m or more away, which stops it flapping at one distance.
-            if (AutoDoorOpener.ConfigManager.Config.EnableAutoClose && openedDoors.Contains(door) && dist >= closeDistance && door.IsOpen)
+            if (ConfigManager.Config.EnableAutoClose && openedDoors.Contains(door) && dist >= closeDistance && door.IsOpen)
             {
                 var interactable = door.GetComponent<Il2CppScheduleOne.Interaction.InteractableObject>();
 
@@ -192,13 +192,13 @@ public class AutoDoorMod : MelonMod
     {
         var name = door.name.ToLowerInvariant();
 
-        foreach (var exclude in AutoDoorOpener.ConfigManager.Config.ExcludedDoorNames)
+        foreach (var exclude in ConfigManager.Config.ExcludedDoorNames)
         {
             if (!string.IsNullOrWhiteSpace(exclude) && name.Contains(exclude.ToLowerInvariant()))
                 return false;
         }
 
-        if (AutoDoorOpener.ConfigManager.Config.OpenAllDoors)
+        if (ConfigManager.Config.OpenAllDoors)
             return true;
 
         var property = door.GetComponentInParent<Il2CppScheduleOne.Property.Property>();
